@@ -596,12 +596,14 @@ namespace KBpPremiBD
  
           /// <summary>
           /// Stores the endpoint arguments for later reconnects and replaces com with a fresh
-          /// channel. The previous channel reference is dropped here, not closed.
+          /// channel. The previous channel is aborted before it is replaced.
           /// </summary>
           public void Set_Appserver(string valueA, string valueB)
 		  {
 			  g_valueA = valueA;
 			  g_valueB = valueB;
+			  if (this.com != null)
+				  ((System.ServiceModel.IClientChannel)this.com).Abort();
 			  this.com = new ServiceWrapper<KBpPremiBD.ServiceReference.IKBpPremiWCF>(valueA, valueB).Channel;
 		  }
 

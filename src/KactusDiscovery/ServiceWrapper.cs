@@ -17,6 +17,8 @@ namespace KactusDiscovery
 			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
 				new EndpointAddress("net.tcp://" + address + "/" + service));
 			channel = factory.CreateChannel();
+			// The factory lives as long as its one channel, and is released when the channel closes or is aborted.
+			((ICommunicationObject)channel).Closed += delegate { factory.Abort(); };
 		}
 
 		public T Channel
