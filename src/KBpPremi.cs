@@ -115,24 +115,24 @@ namespace KBpPremiBD
               if (CommandText == null) CommandText = "";
               if (Params is DBNull) Params = "";
 
-              System.Object[] inOrOutParamFalse;
+              System.Object[] entrada;
 
               if ((Params is System.Object[]) && !(Params is System.DBNull))
-                  inOrOutParamFalse = (System.Object[])Params;
+                  entrada = (System.Object[])Params;
               else
               {
                   // The contract takes object[], so a scalar parameter is wrapped in a one-element
                   // array.
-                  inOrOutParamFalse = new System.Object[1];
-                  inOrOutParamFalse[0] = Params;
+                  entrada = new System.Object[1];
+                  entrada[0] = Params;
               }
 
 
               try
               {
-                  object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref inOrOutParamFalse, ref OwnerData);
+                  object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref entrada, ref OwnerData);
                   // Params is always reset to "" after a successful call, so any values the
-                  // service writes back into inOrOutParamFalse never reach the COM caller.
+                  // service writes back into entrada never reach the COM caller.
                   Params = "";
                   return v;
               }
@@ -145,14 +145,14 @@ namespace KBpPremiBD
                   // Reconnects and retries once. Either retry branch reuses the same wrapped array
                   // built before the first attempt.
                   this.InicializaServer();
-                  object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref inOrOutParamFalse, ref OwnerData);
+                  object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref entrada, ref OwnerData);
                   Params = "";
                   return v;
               }
               catch (System.TimeoutException)
               {
                   this.InicializaServer();
-                  object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref inOrOutParamFalse, ref OwnerData);
+                  object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref entrada, ref OwnerData);
                   Params = "";
                   return v;
               }
@@ -170,18 +170,18 @@ namespace KBpPremiBD
           /// </summary>
           public object AS_DataRequest(string ProviderName, object Data)
           {
-              System.Object[] inOrOutParamFalse;
+              System.Object[] entrada;
               if (!(Data is DBNull))
-                  inOrOutParamFalse = (System.Object[])Data;
+                  entrada = (System.Object[])Data;
               else
               {
-                  inOrOutParamFalse = new System.Object[1];
-                  inOrOutParamFalse[0] = "";
+                  entrada = new System.Object[1];
+                  entrada[0] = "";
               }
 
               try
               {
-                  return com.AS_DataRequest(ProviderName, inOrOutParamFalse);
+                  return com.AS_DataRequest(ProviderName, entrada);
               }
               catch (System.ServiceModel.FaultException e)
               {
@@ -192,7 +192,7 @@ namespace KBpPremiBD
                   // Only a communication failure reconnects here. A timeout is reported to the
                   // caller without a retry.
                   this.InicializaServer();
-                  return com.AS_DataRequest(ProviderName, inOrOutParamFalse);
+                  return com.AS_DataRequest(ProviderName, entrada);
               }
               catch (System.TimeoutException e)
               {
