@@ -11,7 +11,7 @@ namespace KBpPremiBD
 	[Guid("D64D1CF7-F6AD-4A60-BE28-B34808104399")]
 	public interface IKBpPremi 
 	{
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string address, string service);
 		int ProgramLogin(object p_data_in, out object p_data_out,out	string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -37,7 +37,7 @@ namespace KBpPremiBD
 		/// Endpoint arguments from the last Set_Appserver call, reused to rebuild the channel on
 		/// reconnect.
 		/// </summary>
-		private string g_valueA, g_valueB;
+		private string g_address, g_service;
 
           public KBpPremi()
 		{
@@ -51,7 +51,7 @@ namespace KBpPremiBD
           /// </summary>
           private void InicializaServer()
 		  {
-			  this.Set_Appserver(g_valueA, g_valueB);
+			  this.Set_Appserver(g_address, g_service);
 			  if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
 			      throw new COMException(g_Txterror);
 		  }
@@ -598,13 +598,13 @@ namespace KBpPremiBD
           /// Stores the endpoint arguments for later reconnects and replaces com with a fresh
           /// channel. The previous channel is aborted before it is replaced.
           /// </summary>
-          public void Set_Appserver(string valueA, string valueB)
+          public void Set_Appserver(string address, string service)
 		  {
-			  g_valueA = valueA;
-			  g_valueB = valueB;
+			  g_address = address;
+			  g_service = service;
 			  if (this.com != null)
 				  ((System.ServiceModel.IClientChannel)this.com).Abort();
-			  this.com = new ServiceWrapper<KBpPremiBD.ServiceReference.IKBpPremiWCF>(valueA, valueB).Channel;
+			  this.com = new ServiceWrapper<KBpPremiBD.ServiceReference.IKBpPremiWCF>(address, service).Channel;
 		  }
 
           private void OnChannelFaulted(object sender, EventArgs e)
