@@ -117,7 +117,7 @@ namespace KBpPremiBD
 
               System.Object[] entrada;
 
-              if ((Params is System.Object[]) && !(Params is System.DBNull))
+              if (Params is System.Object[])
                   entrada = (System.Object[])Params;
               else
               {
@@ -210,7 +210,7 @@ namespace KBpPremiBD
           {
               try
               {
-                  return (com.AS_GetProviderNames());
+                  return com.AS_GetProviderNames();
               }
               catch (System.ServiceModel.FaultException e)
               {
@@ -237,7 +237,7 @@ namespace KBpPremiBD
           {
               try
               {
-                  return (com.AS_GetParams(ProviderName, ref OwnerData));
+                  return com.AS_GetParams(ProviderName, ref OwnerData);
               }
               catch (System.ServiceModel.FaultException e)
               {
@@ -263,7 +263,7 @@ namespace KBpPremiBD
           {
               try
               {
-                  return (com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData));
+                  return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
               }
               catch (System.ServiceModel.FaultException e)
               {
@@ -325,7 +325,7 @@ namespace KBpPremiBD
                   System.Object[] entrada = (System.Object[])p_data_in;
                   System.Object[] salida;
 
-                  int retorno = (int)com.ProgramLogin(entrada, out salida, out p_txtError);
+                  int retorno = com.ProgramLogin(entrada, out salida, out p_txtError);
                   p_data_out = salida;
                   return retorno;
               }
@@ -375,7 +375,7 @@ namespace KBpPremiBD
               try
               {
                   System.Object[] salida;
-                  int retorno = (int)com.Generic(entrada, out salida);
+                  int retorno = com.Generic(entrada, out salida);
                   pDataOUT = salida;
                   return retorno;
               }
@@ -406,8 +406,7 @@ namespace KBpPremiBD
           {
               try
               {
-                  DateTime retorno = (DateTime)com.BuscarFechaServidor();
-                  return retorno;
+                  return com.BuscarFechaServidor();
               }
               catch (System.ServiceModel.FaultException e)
               {
@@ -499,8 +498,7 @@ namespace KBpPremiBD
               try
               {
                   System.Object[] entrada = (System.Object[])pDataIN;
-                  int retorno = (int)com.GenerarRMT(entrada);
-                  return retorno;
+                  return com.GenerarRMT(entrada);
               }
               catch (System.ServiceModel.FaultException e)
               {
@@ -561,7 +559,7 @@ namespace KBpPremiBD
                   System.Object[] entrada = (System.Object[])pDataIN;
                   System.Object[] salida;
 
-                  int retorno = (int)com.EjecutarSQL(entrada,out salida,out pStError);
+                  int retorno = com.EjecutarSQL(entrada,out salida,out pStError);
                   pDataOUT = salida;
                   return retorno;
               }
@@ -574,7 +572,7 @@ namespace KBpPremiBD
                   this.InicializaServer();
                   System.Object[] entrada = (System.Object[])pDataIN;
                   System.Object[] salida;
-                  int retorno = (int)com.EjecutarSQL(entrada, out salida, out pStError);
+                  int retorno = com.EjecutarSQL(entrada, out salida, out pStError);
                   pDataOUT = salida;
                   return retorno;
               }
@@ -584,7 +582,7 @@ namespace KBpPremiBD
                   System.Object[] entrada = (System.Object[])pDataIN;
                   System.Object[] salida;
 
-                  int retorno = (int)com.EjecutarSQL(entrada, out salida, out pStError);
+                  int retorno = com.EjecutarSQL(entrada, out salida, out pStError);
                   pDataOUT = salida;
                   return retorno;
               }
